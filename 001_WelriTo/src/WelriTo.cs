@@ -9,7 +9,7 @@ namespace WelriTo {
         /// Order matters: the first site where the page exists wins, so the versioned site is
         /// checked before the general one.
         /// </summary>
-        private static List<string> BaseURLs { get; set; } = new List<string> { "https://docs.vendor.example/app/2/", "https://docs.vendor.example/app/" };
+        public static List<string> BaseURLs { get; set; } = new List<string> { "https://docs.vendor.example/app/2/", "https://docs.vendor.example/app/" };
 
         public static string GetDocuemntationURL(string projectName, string version, string language, string fileName) {
             //Make sure we have what we need

@@ -25,7 +25,7 @@ namespace dordaVik
   /// </summary>
   public class GraphManager
   {
-    private static string ClientId = "YOUR_CLIENT_ID";
+    private static string ClientId = "00000000-0000-0000-0000-000000000000";
     private IPublicClientApplication PublicClientApp;
     private readonly ConfigData _confData;
     private readonly EMailData _emailData;
@@ -153,7 +153,7 @@ namespace dordaVik
 
       // Without any To recipient the draft is opened for editing instead of sent, even when
       // sending is configured.
-      if (_confData.SendOption == talnoTo.Types.SendOption.DontSend || msg.ToRecipients.ToList().Count == 0)
+      if (_confData.SendOption == talnoTo.Types.SendOption.OpenDraft || msg.ToRecipients.ToList().Count == 0)
         await SaveAndOpenMailAsync(msg);
       else
         await SendMailAsync(msg);
@@ -161,7 +161,7 @@ namespace dordaVik
 
     private async Task SendMailAsync(Message msg)
     {
-      if (_confData.SendOption == talnoTo.Types.SendOption.Delayed)
+      if (_confData.SendOption == talnoTo.Types.SendOption.InstandDelayed)
       {
         msg.SingleValueExtendedProperties = new MessageSingleValueExtendedPropertiesCollectionPage();
         if (_confData.DelayOption == talnoTo.Types.DelayOption.ClockTime)
@@ -182,7 +182,7 @@ namespace dordaVik
             Value = delayedSendUTC.ToString("o")
           });
         }
-        else if (_confData.DelayOption == talnoTo.Types.DelayOption.AfterTime)
+        else if (_confData.DelayOption == talnoTo.Types.DelayOption.TimeSpan)
         {
           // Delay is relative to now; e.g. 1 hour and 30 minutes at 10:00 UTC gives 11:30 UTC.
           msg.SingleValueExtendedProperties.Add(new SingleValueLegacyExtendedProperty()
@@ -338,7 +338,7 @@ namespace dordaVik
           .WithAuthority(Instance + Tenant, true)
           .WithDefaultRedirectUri();
 
-      if (loginOpt == talnoTo.Types.LoginOption.OSAccount || loginOpt == talnoTo.Types.LoginOption.OSAccountWithGUI)
+      if (loginOpt == talnoTo.Types.LoginOption.SignedInWindowsAccount || loginOpt == talnoTo.Types.LoginOption.AnyKnownWindowsAccount)
       {
         // The Windows broker is only enabled for the OS account options.
         builder.WithExperimentalFeatures(true);
@@ -360,8 +360,8 @@ namespace dordaVik
     }
 
     /// <summary>
-    /// OSAccount uses the signed-in Windows account, OSAccountWithGUI passes no account, and other
-    /// options take the first cached account.
+    /// SignedInWindowsAccount uses the signed-in Windows account, AnyKnownWindowsAccount passes no
+    /// account, and other options take the first cached account.
     /// </summary>
     private async Task<AuthenticationResult> GetAuthByGUISelectionAsync(talnoTo.Types.LoginOption opt)
     {
@@ -369,10 +369,10 @@ namespace dordaVik
 
       switch (opt)
       {
-        case talnoTo.Types.LoginOption.OSAccount:
+        case talnoTo.Types.LoginOption.SignedInWindowsAccount:
           firstAccount = PublicClientApplication.OperatingSystemAccount;
           break;
-        case talnoTo.Types.LoginOption.OSAccountWithGUI:
+        case talnoTo.Types.LoginOption.AnyKnownWindowsAccount:
           firstAccount = null;
           break;
         default:

@@ -45,12 +45,12 @@ namespace briveZa.ViewModels
 
         public bool UseSignedInWindowsAccount
         {
-            get => this._Config.Data.LoginOption == LoginOption.WindowsAccount;
+            get => this._Config.Data.LoginOption == LoginOption.SignedInWindowsAccount;
             set
             {
                 if (value)
                 {
-                    this._Config.Data.LoginOption = LoginOption.WindowsAccount;
+                    this._Config.Data.LoginOption = LoginOption.SignedInWindowsAccount;
                     this._Config.SaveConfig();
                     this.NotifyPropertyChanged("");
                 }
@@ -61,14 +61,14 @@ namespace briveZa.ViewModels
         {
             get
             {
-                return this._Config.Data.SendOption == SendOption.Draft;
+                return this._Config.Data.SendOption == SendOption.OpenDraft;
             }
 
             set
             {
                 if (value)
                 {
-                    this._Config.Data.SendOption = SendOption.Draft;
+                    this._Config.Data.SendOption = SendOption.OpenDraft;
                     this._Config.SaveConfig();
                     this.NotifyPropertyChanged("");
                 }
@@ -97,14 +97,14 @@ namespace briveZa.ViewModels
         {
             get
             {
-                return this._Config.Data.SendOption == SendOption.Delayed;
+                return this._Config.Data.SendOption == SendOption.InstandDelayed;
             }
 
             set
             {
                 if (value)
                 {
-                    this._Config.Data.SendOption = SendOption.Delayed;
+                    this._Config.Data.SendOption = SendOption.InstandDelayed;
                     this._Config.SaveConfig();
                     this.NotifyPropertyChanged("");
                 }
@@ -325,7 +325,7 @@ namespace briveZa.ViewModels
 
             // Both the config data and the e-mail parser are passed in; RefreshLogin rebuilds this
             // object with the same arguments.
-            _GraphMan = new GraphManager(_Config.Data, new dordaVik.Data.EMailData(dordaVik.Type.EmailDataParserStrictMode.BELSAVELSign));
+            _GraphMan = new GraphManager(_Config.Data, new dordaVik.Data.EMailData(dordaVik.Type.EmailDataParserStrictMode.Tolerant));
             // Login is possible only when a login option is chosen and no account is cached yet;
             // Logout is its mirror image.
             RefreshLoginCommand = new RelayCommand(this.RefreshLogin, () => (UseSignedInWindowsAccount || UseAnyAccount) && !_GraphMan.HasAccountInCacheAsync().GetAwaiter().GetResult());
@@ -365,7 +365,7 @@ namespace briveZa.ViewModels
             try
             {
                 // A fresh manager is created so the login check uses the current config data.
-                _GraphMan = new GraphManager(_Config.Data, new dordaVik.Data.EMailData(dordaVik.Type.EmailDataParserStrictMode.BELSAVELSign));
+                _GraphMan = new GraphManager(_Config.Data, new dordaVik.Data.EMailData(dordaVik.Type.EmailDataParserStrictMode.Tolerant));
                 await _GraphMan.CheckLoginSafeAsync(s => this.LogText = s ?? "");
 
                 RaiseCanExecuteChanged();

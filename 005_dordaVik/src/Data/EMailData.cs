@@ -43,9 +43,9 @@ namespace dordaVik.Data
             {
                 if (mailto.StartsWith("mailto:"))
                 {
-                    // The whole link is unescaped before splitting, so an encoded "?", "&" or "="
-                    // in a value becomes a separator.
-                    string mailAddr = Uri.UnescapeDataString(mailto.Substring(7));
+                    // Split first and unescape each part, so an encoded "?", "&" or "=" stays
+                    // inside its value.
+                    string mailAddr = mailto.Substring(7);
                     string params_to = "";
                     string params_cc = "";
                     string params_bcc = "";
@@ -54,16 +54,15 @@ namespace dordaVik.Data
                     if (mailAddr.Contains("?"))
                     {
                         List<string> parts = mailAddr.Split('?').ToList();
-                        params_to = parts[0];
+                        params_to = Uri.UnescapeDataString(parts[0]);
                         if (parts.Count >= 2)
                         {
                             string[] paramList = parts[1].Split('&');
                             foreach(var param in paramList)
                             {
-                                // A parameter without "=" is skipped; a value containing "=" keeps
-                                // only the text before the second "=". For "body=a=b" the body is
-                                // "a".
-                                List<string> param_parts = param.Split('=').ToList();
+                                // A parameter without "=" is skipped; it is split at its first "="
+                                // only, so for "body=a=b" the body is "a=b".
+                                List<string> param_parts = param.Split(new[] { '=' }, 2).Select(Uri.UnescapeDataString).ToList();
                                 if (param_parts.Count >= 2)
                                 {
                                     if (String.Compare(param_parts[0], "subject", true) == 0)
@@ -88,7 +87,7 @@ namespace dordaVik.Data
                     }
                     else
                     {
-                        params_to = mailAddr;
+                        params_to = Uri.UnescapeDataString(mailAddr);
                     }
 
                     // A link with no address before "?", for example "mailto:?subject=x", throws

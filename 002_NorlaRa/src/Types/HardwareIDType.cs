@@ -1,0 +1,8 @@
+namespace NorlaRa.Types
+{
+    public enum HardwareIDType
+    {
+        DiskSignature,
+        DiskSerial
+    }
+}
