@@ -20,6 +20,7 @@ namespace Tests
 
         static TestEnvironment()
         {
+            Directory.CreateDirectory(DataHome);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists(DataHome)) Directory.Delete(DataHome, true); };
         }
