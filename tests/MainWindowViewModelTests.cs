@@ -9,15 +9,21 @@ namespace Tests
 {
     public class MainWindowViewModelTests : TestEnvironment, IDisposable
     {
+        private static string ConfigPath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\it@business\ITBMAPI\Config.json";
+        }
+
         private static JObject SavedConfig()
         {
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\it@business\ITBMAPI\Config.json";
-            return JObject.Parse(File.ReadAllText(path));
+            return JObject.Parse(File.ReadAllText(ConfigPath()));
         }
 
         [Fact]
         public void EachOptionIsSavedAtOnceAndTheRadioGettersStayExclusive()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath()));
+            File.WriteAllText(ConfigPath(), "{\"LoginOption\":0}");
             var viewModel = new MainWindowViewModel();
             Assert.False(viewModel.SupportsWAM);
             Assert.True(viewModel.UseAnyAccount);
@@ -69,7 +75,7 @@ namespace Tests
 
         public void Dispose()
         {
-            File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\it@business\ITBMAPI\Config.json");
+            File.Delete(ConfigPath());
         }
     }
 }

@@ -5,7 +5,7 @@ namespace NorlaRa
 {
     public class AboutWindow : Form
     {
-        private readonly Label _nameLabel = new Label { Name = "nameLabel", Dock = DockStyle.Fill, Font = new Font(SystemFonts.DefaultFont.FontFamily, 14f), BackColor = Color.Transparent };
+        private readonly Label _nameLabel = new Label { Name = "nameLabel", Dock = DockStyle.Fill, Font = new Font(SystemFonts.DefaultFont.FontFamily, 14f), BackColor = Color.Transparent, Padding = new Padding(10, 10, 0, 0) };
         private readonly Label _versionLabel = new Label { Name = "versionLabel", Dock = DockStyle.Top, Height = 40, Padding = new Padding(10) };
 
         public string ProgramName { get { return _nameLabel.Text; } set { _nameLabel.Text = value; } }
