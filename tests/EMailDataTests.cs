@@ -8,7 +8,6 @@ using dordaVik.Type;
 using Microsoft.Graph;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using File = System.IO.File;
 
 namespace Tests
 {
