@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using briveZa.Data;
 using briveZa.ViewModels;
 using Newtonsoft.Json.Linq;
@@ -12,6 +13,11 @@ namespace Tests
         private static string ConfigPath()
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\it@business\ITBMAPI\Config.json";
+        }
+
+        private static string CachePath()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ExampleVendor\ITBMAPI\.msalcache.bin3";
         }
 
         private static JObject SavedConfig()
@@ -73,9 +79,23 @@ namespace Tests
             Assert.EndsWith("eins" + Environment.NewLine + "zwei" + Environment.NewLine, viewModel.LogText);
         }
 
+        [Fact]
+        public void AFailedLogoutReachesTheErrorCallback()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(CachePath()));
+            File.WriteAllBytes(CachePath(), new byte[] { 1, 2, 3 });
+            var error = new TaskCompletionSource<string>();
+            var viewModel = new MainWindowViewModel { ErrorMessageCallback = s => error.TrySetResult(s) };
+
+            viewModel.Logout();
+
+            Assert.True(error.Task.Wait(10000));
+        }
+
         public void Dispose()
         {
             File.Delete(ConfigPath());
+            File.Delete(CachePath());
         }
     }
 }

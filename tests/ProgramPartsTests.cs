@@ -51,8 +51,9 @@ namespace Tests
             Assert.Equal("true", arguments["flag"]);
             Assert.Null(arguments["missing"]);
 
-            var mailto = new ArgumentHelper(new[] { "-mailto", "mailto:someone@example.org?subject=Hi" });
-            Assert.Equal("true", mailto["mailto"]);
+            var mailto = new ArgumentHelper(new[] { "-mailto", "mailto:someone@example.org?subject=Hi", "-log", @"C:\Mail\send.log" });
+            Assert.Equal(@"C:\Mail\send.log", mailto["log"]);
+            Assert.Equal("mailto:someone@example.org?subject=Hi", mailto["mailto"]);
         }
 
         [Fact]

@@ -35,6 +35,10 @@ namespace briveZa.Helper
                 // The Limit qualifier causes the last part to contain the rest of the 
                 // string, even if it contains one of the split chars
                 Parts = Spliter.Split(Txt, 3);
+                // Only an argument that starts with -, -- or / names a parameter; any other, such
+                // as "C:\Mail\mail.json", is one value.
+                if (Parts[0].Length > 0)
+                    Parts = new[] { Txt };
 
                 // One part is a bare value, two parts a parameter name with no value yet, three
                 // parts a name with an attached value, e.g. "/a=b" gives "", "a", "b".

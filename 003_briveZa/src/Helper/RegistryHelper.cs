@@ -18,9 +18,12 @@ namespace briveZa.Helper
             bool belsaVelMapiRegisteredForMachine = false;
 
             // HKEY_LOCAL_MACHINE\SOFTWARE\Clients\Mail:
-            if (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\Mail\BELSAVELMapi", false) != null)
+            using (RegistryKey machineKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\Mail\BELSAVELMapi", false))
             {
-                belsaVelMapiRegisteredForMachine = true;
+                if (machineKey != null)
+                {
+                    belsaVelMapiRegisteredForMachine = true;
+                }
             }
 
             if (belsaVelMapiRegisteredForMachine)
@@ -32,6 +35,7 @@ namespace briveZa.Helper
                     key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Clients\\Mail", true);
                 // The default (unnamed) value of Clients\Mail names the chosen mail client.
                 key.SetValue("", "BELSAVELMapi");
+                key.Close();
             }
             else
             {
@@ -45,18 +49,20 @@ namespace briveZa.Helper
         /// <returns>Gibt True genau dann zurück, wenn der Anwendung als MAPI Provider unter dem derzeitig angemeldeten User-Profil registriert ist</returns>
         public static bool CheckMAPIDllForUserIsRegistered()
         {
-            var key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Clients\\Mail", false);
-            if (key != null)
+            using (var key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Clients\\Mail", false))
             {
-                // A missing default value counts as an empty string; the name comparison ignores
-                // case.
-                if (string.Compare(key.GetValue("") == null ? "" : Convert.ToString(key.GetValue("")), "BELSAVELMapi", true) == 0)
-                    return true;
-                else return false;
-            }
-            else
-            {
-                return false;
+                if (key != null)
+                {
+                    // A missing default value counts as an empty string; the name comparison ignores
+                    // case.
+                    if (string.Compare(key.GetValue("") == null ? "" : Convert.ToString(key.GetValue("")), "BELSAVELMapi", true) == 0)
+                        return true;
+                    else return false;
+                }
+                else
+                {
+                    return false;
+                }
             }
         }
 
@@ -68,16 +74,18 @@ namespace briveZa.Helper
         {
             // Reads the machine-wide default mail client under HKEY_LOCAL_MACHINE, which is
             // separate from the per-user setting.
-            var key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Clients\\Mail", false);
-            if (key != null)
+            using (var key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Clients\\Mail", false))
             {
-                if (string.Compare(key.GetValue("") == null ? "" : Convert.ToString(key.GetValue("")), "BELSAVELMapi", true) == 0)
-                    return true;
-                else return false;
-            }
-            else
-            {
-                return false;
+                if (key != null)
+                {
+                    if (string.Compare(key.GetValue("") == null ? "" : Convert.ToString(key.GetValue("")), "BELSAVELMapi", true) == 0)
+                        return true;
+                    else return false;
+                }
+                else
+                {
+                    return false;
+                }
             }
         }
     }

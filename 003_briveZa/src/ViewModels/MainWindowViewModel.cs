@@ -349,15 +349,22 @@ namespace briveZa.ViewModels
         }
 
         /// <summary>
-        /// async void because it is run from a command; exceptions here are not caught and are not
-        /// passed to the error callback.
+        /// async void because it is run from a command; exceptions are caught and passed to the
+        /// error callback, as in RefreshLogin.
         /// </summary>
         public async void Logout()
         {
-            await _GraphMan.RemoveAccountsFromCacheAsync(s => this.LogText = s ?? "");
+            try
+            {
+                await _GraphMan.RemoveAccountsFromCacheAsync(s => this.LogText = s ?? "");
 
-            RaiseCanExecuteChanged();
-            this.NotifyPropertyChanged("");
+                RaiseCanExecuteChanged();
+                this.NotifyPropertyChanged("");
+            }
+            catch (Exception ex)
+            {
+                this.ErrorMessageCallback?.Invoke(ex.Message);
+            }
         }
 
         public async void RefreshLogin()
