@@ -119,7 +119,9 @@ namespace Tests
             Assert.Equal("Eins", message.Subject);
             Assert.Null(message.Body);
 
-            Assert.Throws<ArgumentException>(() => data.GetEmailDataFromMailToArgs(new List<string> { "mailto:?subject=x" }));
+            Message noAddress = data.GetEmailDataFromMailToArgs(new List<string> { "mailto:?subject=x" });
+            Assert.Empty(noAddress.ToRecipients);
+            Assert.Equal("x", noAddress.Subject);
             Message none = data.GetEmailDataFromMailToArgs(new List<string> { "-mailto", "true" });
             Assert.Null(none.ToRecipients);
             Assert.Null(none.Subject);

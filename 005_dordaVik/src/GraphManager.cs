@@ -251,10 +251,10 @@ namespace dordaVik
           await AddFileAttatchmentAsync(att, graph, stored.Id);
         }
       }
-      catch (HttpRequestException ex)
+      catch (Exception ex)
       {
-        // On a failed upload the half-built draft is deleted so no incomplete message stays in the
-        // mailbox.
+        // On a failed upload, by the upload session or by Graph, the half-built draft is deleted so
+        // no incomplete message stays in the mailbox.
         await graph.Me.Messages[stored.Id].Request().DeleteAsync();
         throw ex;
       }
@@ -314,6 +314,9 @@ namespace dordaVik
             string code = err.error.code;
             throw new HttpRequestException((string)err.error.message + " (" + code + ")");
           }
+          r.Dispose();
+          hrm.Dispose();
+          client.Dispose();
 
           offset += segmentSize;
 

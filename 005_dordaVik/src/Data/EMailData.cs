@@ -90,27 +90,22 @@ namespace dordaVik.Data
                         params_to = Uri.UnescapeDataString(mailAddr);
                     }
 
-                    // A link with no address before "?", for example "mailto:?subject=x", throws
-                    // instead of yielding a message without recipients.
-                    if (String.IsNullOrWhiteSpace(params_to))
-                    {
-                        throw new ArgumentException("mailAddr");
-                    }
-
                     List<Recipient> recips = new List<Recipient>();
                     // Addresses are split on ";" without trimming or validation, and each address
-                    // is also used as its display name.
-                    params_to.Split(';').ToList().ForEach(x =>
-                    {
-                        recips.Add(new Recipient()
+                    // is also used as its display name. A link with no address before "?", for
+                    // example "mailto:?subject=x", gives a message without recipients.
+                    if (!String.IsNullOrWhiteSpace(params_to))
+                        params_to.Split(';').ToList().ForEach(x =>
                         {
-                            EmailAddress = new EmailAddress()
+                            recips.Add(new Recipient()
                             {
-                                Address = x,
-                                Name = x
-                            }
+                                EmailAddress = new EmailAddress()
+                                {
+                                    Address = x,
+                                    Name = x
+                                }
+                            });
                         });
-                    });
                     mailData.ToRecipients = recips;
 
                     if (!String.IsNullOrWhiteSpace(params_cc))
