@@ -67,6 +67,13 @@ namespace Tests
 
             Assert.Equal(200000, new FileInfo(savePath).Length);
             Assert.True(lastReceived > 0);
+
+            _site.Pages["/other/"] = "index";
+            _site.Pages["/moved/download.txt"] = "setup-3.0.0.msi";
+            string missingPath = Path.Combine(DataHome, "missing.msi");
+            Assert.Throws<FileNotFoundException>(() => UpdateChecker.DownloadUpdateAsync("other", missingPath, (received, total) => { }).GetAwaiter().GetResult());
+            Assert.False(File.Exists(missingPath));
+            Assert.Throws<FileNotFoundException>(() => UpdateChecker.DownloadUpdateAsync("moved", missingPath, (received, total) => { }).GetAwaiter().GetResult());
         }
 
         public void Dispose()

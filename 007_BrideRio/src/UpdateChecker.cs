@@ -75,10 +75,12 @@ namespace BrideRio {
                         return new Tuple<string, string, bool>(remVersionText, readme, isNewer);
                     } else {
                         // Download Readme failed
+                        File.Delete(tmpPath);
                         return new Tuple<string, string, bool>("", "", false);
                     }
                 } else {
                     // Download VERSION.txt failed
+                    File.Delete(tmpPath);
                     return new Tuple<string, string, bool>("", "", false);
                 }
             }
@@ -100,12 +102,20 @@ namespace BrideRio {
             using(WebClient cl = new WebClient()) {
                 cl.Headers.Add("User-Agent: Other");
 
-                await DownloadFileTaskAsync(cl, tmpPath, projURLs, "download.txt", "Download.txt");
-                string realDownloadFileName = File.ReadAllText(tmpPath);
-                File.Delete(tmpPath);
+                string realDownloadFileName;
+                try {
+                    if (!await DownloadFileTaskAsync(cl, tmpPath, projURLs, "download.txt", "Download.txt")) {
+                        throw new FileNotFoundException("Download.txt not found for project '" + projectName + "'", "download.txt");
+                    }
+                    realDownloadFileName = File.ReadAllText(tmpPath);
+                } finally {
+                    File.Delete(tmpPath);
+                }
 
                 cl.DownloadProgressChanged += progressHandler;
-                await DownloadFileTaskAsync(cl, savePath, projURLs, realDownloadFileName);
+                if (!await DownloadFileTaskAsync(cl, savePath, projURLs, realDownloadFileName)) {
+                    throw new FileNotFoundException(realDownloadFileName + " not found for project '" + projectName + "'", realDownloadFileName);
+                }
             }
         }
 
@@ -122,9 +132,15 @@ namespace BrideRio {
             using(WebClient cl = new WebClient()) {
                 cl.Headers.Add("User-Agent: Other");
 
-                await DownloadFileTaskAsync(cl, tmpPath, projURLs, "download.txt", "Download.txt");
-                string realDownloadFileName = File.ReadAllText(tmpPath);
-                File.Delete(tmpPath);
+                string realDownloadFileName;
+                try {
+                    if (!await DownloadFileTaskAsync(cl, tmpPath, projURLs, "download.txt", "Download.txt")) {
+                        throw new FileNotFoundException("Download.txt not found for project '" + projectName + "'", "download.txt");
+                    }
+                    realDownloadFileName = File.ReadAllText(tmpPath);
+                } finally {
+                    File.Delete(tmpPath);
+                }
 
                 return realDownloadFileName;
             }
