@@ -11,11 +11,15 @@ namespace lorraRia.Helper {
     /// Each key is checked first because DeleteSubKeyTree throws on a missing key.
     /// </summary>
     public static void RemoveBelsavelMAPIEntrysFromHKLM() {
-      if(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\Mail\BELSAVELMapi", true) != null) {
+      RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\Mail\BELSAVELMapi", true);
+      if(key != null) {
+        key.Close();
         Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Clients\Mail\BELSAVELMapi");
       }
 
-      if(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\BELSAVELMapi.mailto", true) != null) {
+      key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\BELSAVELMapi.mailto", true);
+      if(key != null) {
+        key.Close();
         Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Classes\BELSAVELMapi.mailto");
       }
     }
