@@ -36,19 +36,20 @@ namespace lorraRia.Helper {
       }
 
       // CreateSubKey also opens an existing key, so running again overwrites the values.
-      regKey = regKey.CreateSubKey("BELSAVELMapi");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("BELSAVELMapi");
       regKey.SetValue("", "BELSAVELMapi");
       regKey.SetValue("DLLPath", mapiDllPath);
 
 
       // Each CreateSubKey nests under the previous key, giving
       // BELSAVELMapi\Capabilities\UrlAssociations.
-      regKey = regKey.CreateSubKey("Capabilities");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("Capabilities");
       regKey.SetValue("ApplicationDescription", "MAPI for Exchange Online");
 
-      regKey = regKey.CreateSubKey("UrlAssociations");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("UrlAssociations");
       // Must match the class key name created below.
       regKey.SetValue("mailto", "BELSAVELMapi.mailto");
+      regKey.Close();
 
       #endregion
 
@@ -60,6 +61,7 @@ namespace lorraRia.Helper {
       }
       // Must match the Capabilities path written above.
       regKey.SetValue("BELSAVELMapi", @"SOFTWARE\Clients\Mail\BELSAVELMapi\Capabilities");
+      regKey.Close();
 
       #endregion
 
@@ -71,13 +73,14 @@ namespace lorraRia.Helper {
       }
       regKey.SetValue("", "BELSAVELMapi mailto handler");
 
-      regKey = regKey.CreateSubKey("shell");
-      regKey = regKey.CreateSubKey("open");
-      regKey = regKey.CreateSubKey("command");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("shell");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("open");
+      using (RegistryKey parentKey = regKey) regKey = parentKey.CreateSubKey("command");
 
       // For C:\App\briveZa.exe this gives "C:\App\briveZa.exe" -mailto "%1"; the
       // quotes keep spaced paths as one argument.
       regKey.SetValue("", "\"" + exePath + "\" -mailto \"%1\"");
+      regKey.Close();
       #endregion
     }
   }
