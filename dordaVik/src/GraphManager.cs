@@ -391,9 +391,8 @@ namespace dordaVik
         // account selection.
         return await PublicClientApp.AcquireTokenSilent(Scopes, firstAccount).ExecuteAsync();
       }
-      catch (MsalUiRequiredException ex)
+      catch (MsalUiRequiredException)
       {
-        _ = ex;
         try
         {
           trydUI = true;
