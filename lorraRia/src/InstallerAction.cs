@@ -41,10 +41,10 @@ namespace lorraRia {
 
       // "assemblypath" is the full path of this assembly; only its folder is kept, so the DLL and
       // exe must be installed beside it.
-      string assemblyPath = System.IO.Path.GetDirectoryName(Context.Parameters["assemblypath"]);
+      string assemblyDir = System.IO.Path.GetDirectoryName(Context.Parameters["assemblypath"]);
 
-      string mapiDllPath = System.IO.Path.Combine(assemblyPath, "BelsavelMAPIDLL.dll");
-      string mapiExePath = System.IO.Path.Combine(assemblyPath, "briveZa.exe");
+      string mapiDllPath = System.IO.Path.Combine(assemblyDir, "BelsavelMAPIDLL.dll");
+      string mapiExePath = System.IO.Path.Combine(assemblyDir, "briveZa.exe");
 
       // Registry entries are written at commit, so they appear only after the whole install has
       // succeeded.
